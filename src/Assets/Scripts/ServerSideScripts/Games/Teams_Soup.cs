@@ -1,0 +1,11 @@
+using Mirror;
+using UnityEngine;
+
+public class Teams_Soup : Game
+{
+	[ServerCallback]
+	private void FixedUpdate()
+    {
+        BaseGameUpdate();
+    }
+}
