@@ -77,6 +77,11 @@ public class NetworkGamePlayer : NetworkBehaviour
 
     public bool isLeader = false;
 
+    //SyncVar properties, as the weaver generates them
+    public Item Networkitem { get { return item; } set { item = value; } }
+    public int NetworkScore { get { return Score; } set { Score = value; } }
+    public int NetworkPlayerNumber { get { return PlayerNumber; } set { PlayerNumber = value; } }
+
     private NetworkManagerMK room;
     //Gets reference to the network room
     private NetworkManagerMK Room

@@ -22,6 +22,10 @@ public class Oven : InteractableItem
     public bool IsOnFire;
     float fireTime = 10;
 
+    //SyncVar properties, as the weaver generates them
+    public Item Networkitem { get { return item; } set { item = value; } }
+    public bool NetworkIsOnFire { get { return IsOnFire; } set { IsOnFire = value; } }
+
     float ScoreToAdd = 0;
 
     #region Server

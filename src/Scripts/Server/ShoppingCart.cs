@@ -9,6 +9,7 @@ public class ShoppingCart : NetworkBehaviour
     [HideInInspector] int playerNumber;
     [SyncVar(hook = nameof(HandleMaterialChange))]
     string matName;
+    string NetworkmatName { get { return matName; } set { matName = value; } }
 
     public List<GroundItem> ItemsInCart { get; private set; }
 

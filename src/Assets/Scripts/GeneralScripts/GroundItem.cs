@@ -14,6 +14,7 @@ public class GroundItem : InteractableItem
     private Item.ItemID initItemID;
     [SyncVar(hook = nameof(HandleItemChange))]
     public Item item;
+    public Item Networkitem { get { return item; } set { item = value; } }
 
 
     public void Awake()
