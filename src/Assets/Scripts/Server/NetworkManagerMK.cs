@@ -22,6 +22,7 @@ public class NetworkManagerMK : NetworkManager
     [SerializeField]private GroundItem groundItemPrefab = null;
 
     public string LobbyCode = "NULLNULL";
+    [SerializeField] private string lobbyListUrl = "https://lobby-list.example/tmc/lobbies";
 
     public List<string> OrderedGamemodes = new List<string>{"Classic", "Grocery Rush"};
     public Dictionary<string, string[]> GameModeAndMap = new Dictionary<string, string[]>{
@@ -37,7 +38,7 @@ public class NetworkManagerMK : NetworkManager
     }
     System.Collections.IEnumerator getLobbyCode()
     {
-        string url = ("https://lobby-list.example/tmc/lobbies");
+        string url = (lobbyListUrl);
 
         string payload3 = "{\"port\": 4999, \"name\": \"A TMC Game\", \"is_private\": 1}";
 
@@ -328,7 +329,7 @@ public class NetworkManagerMK : NetworkManager
     {
         // unity delete request: https://docs.unity3d.com/ScriptReference/Networking.UnityWebRequest.html now part of this new unity request.
         // DELETE REQUEST: 
-        string url42 = "https://lobby-list.example/tmc/lobbies/4999";
+        string url42 = lobbyListUrl + "/4999";
 
         using (UnityEngine.Networking.UnityWebRequest webRequest42 = new UnityEngine.Networking.UnityWebRequest(url42, "DELETE"))
         {

@@ -17,6 +17,7 @@ public class JoinLobbyMenu : MonoBehaviour
     [SerializeField] private TMP_InputField ipAddressField = null;
     [SerializeField] private Button joinButton = null;
     [SerializeField] private Button backButton = null;
+    [SerializeField] private string lobbyFindUrl = "https://lobbies.example/tmc/lobbyfind/";
 
     private NetworkManagerMK Room
     {
@@ -78,7 +79,7 @@ public class JoinLobbyMenu : MonoBehaviour
 
     IEnumerator getLobbyCode(string code)
     {
-        string url = "https://lobbies.example/tmc/lobbyfind/" + code;
+        string url = lobbyFindUrl + code;
         using (UnityWebRequest webRequest = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET))
         {
             // Download handler to handle the response
