@@ -240,7 +240,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || !Serialisable(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || !Serialisable(f.FieldType)) continue;
                     bool engineField = f.DeclaringType.Assembly == typeof(Engine).Assembly;
                     if (!engineField && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
@@ -290,15 +290,16 @@ namespace UnityEngine
         {
             if (obj.destroyed) return;
             GameObject go = obj as GameObject;
-            List<Component> comps = go != null ? go.transform.Tree().SelectMany(t => t.gameObject.components).ToList() : new List<Component> { (Component)obj };
+            bool wholeObject = go is not null;
+            List<Component> comps = wholeObject ? go.transform.Tree().SelectMany(t => t.gameObject.components).ToList() : new List<Component> { (Component)obj };
             foreach (MonoBehaviour mb in comps.OfType<MonoBehaviour>().Where(m => m.awoken && m.enabled && m.gameObject.activeInHierarchy)) Send(mb, "OnDisable");
             foreach (MonoBehaviour mb in comps.OfType<MonoBehaviour>().Where(m => m.awoken)) Send(mb, "OnDestroy");
             foreach (Component c in comps)
             {
                 c.destroyed = true;
-                c.gameObject.destroyed |= go != null;
+                c.gameObject.destroyed |= wholeObject;
             }
-            if (go != null)
+            if (wholeObject)
             {
                 foreach (Transform t in go.transform.Tree()) live.Remove(t.gameObject);
                 go.transform.parent?.children.Remove(go.transform);

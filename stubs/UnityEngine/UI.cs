@@ -28,7 +28,11 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(params object[] args)
         {
-            foreach (Delegate d in listeners.ToList()) d.DynamicInvoke(args);
+            foreach (Delegate d in listeners.ToList())
+            {
+                try { d.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
         }
     }
 

@@ -1,0 +1,78 @@
+// The host's part: what the Unity player would do. It loads the first scene, then reads one
+// command a line from the console (the input device) and runs the frames.
+using System;
+using System.Globalization;
+using System.Linq;
+using Mirror;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Host
+{
+    public static void Main()
+    {
+        Boot();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) Do(line);
+        if (!Engine.QuitRequested) Application.Quit();
+    }
+
+    /// <summary>A fresh engine with the game's scenes, prefabs and resources, on its first scene.</summary>
+    public static void Boot()
+    {
+        Engine.Reset();
+        NetworkManager.ResetStatics();
+        Scenes.Register();
+        SceneManager.LoadScene("Splash");
+        Engine.Frame();
+    }
+
+    /// <summary>One console command: click, type, slide, press, release, look (each then runs a frame) or wait.</summary>
+    public static void Do(string line)
+    {
+        string[] parts = line.Trim().Split(' ', 3);
+        string arg = parts.Length > 1 ? parts[1] : "";
+        switch (parts[0])
+        {
+            case "wait":
+                Engine.Run(Number(arg));
+                return;
+            case "click":
+                Button button = Find<Button>(arg);
+                if (button == null) return;
+                if (button.interactable) button.onClick.Invoke();
+                else Console.WriteLine(arg + " can't be clicked now");
+                break;
+            case "type":
+                TMP_InputField field = Find<TMP_InputField>(arg);
+                if (field == null) return;
+                field.text = parts.Length > 2 ? parts[2] : "";
+                break;
+            case "slide":
+                Slider slider = Find<Slider>(arg);
+                if (slider == null) return;
+                slider.value = Number(parts[2]);
+                break;
+            case "press": InputSystem.Press(arg); break;
+            case "release": InputSystem.Release(arg); break;
+            case "look": InputSystem.SetMouseDelta(new Vector2(Number(arg), Number(parts[2]))); break;
+            case "": return;
+            default:
+                Console.WriteLine("Commands: click NAME, type NAME TEXT, slide NAME VALUE, press PATH, release PATH, look X Y, wait SECONDS");
+                return;
+        }
+        Engine.Frame();
+    }
+
+    static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+    static T Find<T>(string name) where T : Component
+    {
+        T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
+        if (found == null) Console.WriteLine("Nothing active is named " + name);
+        return found;
+    }
+}
