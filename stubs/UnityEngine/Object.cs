@@ -74,7 +74,9 @@ namespace UnityEngine
             bool wasActive = activeInHierarchy;
             List<GameObject> tree = transform.Tree().Select(t => t.gameObject).Where(g => g.activeInHierarchy == wasActive).ToList();
             active = value;
-            if (!isPrefab && activeInHierarchy != wasActive) Engine.ActiveChanged(tree, activeInHierarchy);
+            if (isPrefab || activeInHierarchy == wasActive) return;
+            Engine.ActiveChanged(tree, activeInHierarchy);
+            foreach (TMPro.TMP_Text shown in tree.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<TMPro.TMP_Text>())) shown.Show();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

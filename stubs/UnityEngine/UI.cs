@@ -106,8 +106,13 @@ namespace TMPro
             {
                 if (value == current) return;
                 current = value;
-                if (!gameObject.isPrefab && gameObject.activeInHierarchy) Console.WriteLine(name + ": " + value);
+                if (!gameObject.isPrefab && gameObject.activeInHierarchy) Show();
             }
+        }
+
+        internal void Show()
+        {
+            if (current != "") Console.WriteLine(name + ": " + current);
         }
 
         public Bounds textBounds => new Bounds(Vector3.zero, new Vector3(current.Length * 10f, 20f, 0));
