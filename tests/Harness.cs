@@ -1,3 +1,5 @@
+using Object = UnityEngine.Object;
+using FormattableString = System.FormattableString;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -54,6 +56,31 @@ static class Play
         Do("wait 0.02");
         return player;
     }
+
+    /// <summary>Ann hosts, Bob's machine joins, both ready up (the leader picks the mode) and the round starts.</summary>
+    public static NetworkRoomPlayerLobby StartRound(int modeSteps = 0)
+    {
+        HostLobby("Ann");
+        NetworkRoomPlayerLobby bob = JoinRemote("Bob");
+        for (int i = 0; i < modeSteps; i++) Do("click GameModeButton");
+        bob.CmdReadyUp();
+        Do("click ReadyButton", "click StartGameButton", "wait 0.02");
+        return bob;
+    }
+
+    public static NetworkGamePlayer Me => Room.GamePlayers.First(p => p.isOwned);
+    public static NetworkGamePlayer Other => Room.GamePlayers.First(p => !p.isOwned);
+
+    /// <summary>Turns the host's player with the mouse to face a compass direction (0 is +z, 90 is +x).</summary>
+    public static void Face(float yaw)
+    {
+        float turn = ((yaw - Me.transform.eulerAngles.y) % 360 + 540) % 360 - 180;
+        Do(FormattableString.Invariant($"look {turn * 50} 0"));
+    }
+
+    public static void Key(string path) => Do("press " + path, "release " + path);
+
+    public static GroundItem[] Items(Item.ItemID id) => Object.FindObjectsOfType<GroundItem>().Where(g => g.item?.ID == id).ToArray();
 
     public static bool Shown(string name) => Object.FindObjectsOfType<Transform>().Any(t => t.name == name);
 }
