@@ -26,7 +26,8 @@ public class NetworkManagerMK : NetworkManager
 
     public List<string> OrderedGamemodes = new List<string>{"Classic", "Grocery Rush"};
     public Dictionary<string, string[]> GameModeAndMap = new Dictionary<string, string[]>{
-        {"Classic", new string[]{"RS_Classic_01"}}
+        {"Classic", new string[]{"RS_Classic_01"}},
+        {"Grocery Rush", new string[]{"RS_Grocery_01"}}
     };
 
     public List<NetworkRoomPlayerLobby> RoomPlayers { get; } = new List<NetworkRoomPlayerLobby>();
