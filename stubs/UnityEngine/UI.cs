@@ -102,12 +102,7 @@ namespace TMPro
         public string text
         {
             get { return current; }
-            set
-            {
-                if (value == current) return;
-                current = value;
-                if (!gameObject.isPrefab && gameObject.activeInHierarchy) Show();
-            }
+            set { ConsoleScreen.Change(this, ref current, value); }
         }
 
         internal void Show()
@@ -132,11 +127,20 @@ namespace TMPro
             get { return current; }
             set
             {
-                if (value == current) return;
-                current = value;
-                if (!gameObject.isPrefab && gameObject.activeInHierarchy) Console.WriteLine(name + ": " + value);
-                onValueChanged.Invoke(value);
+                if (ConsoleScreen.Change(this, ref current, value)) onValueChanged.Invoke(value);
             }
+        }
+    }
+
+    /// <summary>The console is the screen: a change of a shown text prints as "&lt;object name&gt;: &lt;text&gt;".</summary>
+    static class ConsoleScreen
+    {
+        internal static bool Change(Component owner, ref string current, string value)
+        {
+            if (value == current) return false;
+            current = value;
+            if (!owner.gameObject.isPrefab && owner.gameObject.activeInHierarchy) Console.WriteLine(owner.name + ": " + value);
+            return true;
         }
     }
 }
