@@ -57,10 +57,11 @@ public class LobbyServiceTests : IDisposable
 
     // Job 6: a code is looked up and saved; an unknown code is used as the address.
     [Fact]
-    public void JoiningByCodeFindsTheLobby()
+    public async System.Threading.Tasks.Task JoiningByCodeFindsTheLobby()
     {
         var register = new StringContent("{\"port\": 4999, \"name\": \"A TMC Game\", \"is_private\": 1}");
-        string code = (string)JObject.Parse(new HttpClient().PostAsync(url + "/tmc/lobbies", register).Result.Content.ReadAsStringAsync().Result)["lobbycode"];
+        HttpResponseMessage registered = await new HttpClient().PostAsync(url + "/tmc/lobbies", register);
+        string code = (string)JObject.Parse(await registered.Content.ReadAsStringAsync())["lobbycode"];
         Play.ToLanding("Cid");
         Play.Do("click JoinButton");
         Assert.Equal("localhost", Play.Find<TMPro.TMP_InputField>("IpAddressField").text);

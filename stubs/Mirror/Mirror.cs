@@ -35,13 +35,10 @@ namespace Mirror
     public abstract class NetworkBehaviour : MonoBehaviour
     {
         public NetworkIdentity netIdentity => GetComponentInParent<NetworkIdentity>();
-        public bool isServer => NetworkServer.active && netIdentity?.netId > 0;
-        public bool isClient => NetworkClient.active;
         public bool isOwned => netIdentity != null && netIdentity.isOwned;
         public NetworkConnectionToClient connectionToClient => netIdentity?.connectionToClient;
 
         public virtual void OnStartServer() { }
-        public virtual void OnStopServer() { }
         public virtual void OnStartClient() { }
         public virtual void OnStopClient() { }
         public virtual void OnStartAuthority() { }
@@ -145,10 +142,9 @@ namespace Mirror
             NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
             if (identity != null && spawned.Remove(identity))
             {
-                foreach (NetworkBehaviour b in Behaviours(identity))
+                if (NetworkClient.active)
                 {
-                    if (NetworkClient.active) b.OnStopClient();
-                    b.OnStopServer();
+                    foreach (NetworkBehaviour b in Behaviours(identity)) b.OnStopClient();
                 }
                 if (identity.connectionToClient?.identity == identity) identity.connectionToClient.identity = null;
             }
@@ -223,7 +219,6 @@ namespace Mirror
     public static class NetworkClient
     {
         public static bool active { get; internal set; }
-        public static bool ready { get; internal set; }
         internal static NetworkConnectionToClient connection;
         static readonly List<GameObject> prefabs = new List<GameObject>();
 
@@ -235,7 +230,6 @@ namespace Mirror
         internal static void Disconnected()
         {
             active = false;
-            ready = false;
             connection = null;
             NetworkManager.singleton?.OnClientDisconnect();
         }
@@ -243,7 +237,6 @@ namespace Mirror
         public static void Shutdown()
         {
             active = false;
-            ready = false;
             connection = null;
             prefabs.Clear();
         }
@@ -328,10 +321,9 @@ namespace Mirror
         public virtual void OnServerAddPlayer(NetworkConnectionToClient conn) { }
         public virtual void OnClientDisconnect() { }
 
-        /// <summary>The client is ready and asks the server for its player.</summary>
+        /// <summary>The client asks the server for its player.</summary>
         public virtual void OnClientConnect()
         {
-            NetworkClient.ready = true;
             OnServerAddPlayer(NetworkClient.connection);
         }
 

@@ -44,7 +44,8 @@ namespace UnityEngine
         {
             live.Clear(); toWake.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); sceneBuilders.Clear();
             suspend = 0; makingPrefab = false; pendingScene = null; activeScene = ""; QuitRequested = false;
-            Time.time = 0; Time.frameCount = 0;
+            Time.time = 0;
+            Random.InitState(0);
             PlayerPrefs.DeleteAll();
             Resources.registered.Clear();
             Physics.touching.Clear();
@@ -93,7 +94,6 @@ namespace UnityEngine
             if (pendingScene != null) LoadNow();
             InputSystem.InputSystem.EndFrame();
             Time.time += Time.fixedDeltaTime;
-            Time.frameCount++;
         }
 
         internal static List<GameObject> LiveObjects() => live.Where(g => !g.destroyed).ToList();

@@ -27,19 +27,14 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
-            public InputAction action { get; internal set; }
             public InputActionPhase phase { get; internal set; }
-            public bool started => phase == InputActionPhase.Started;
             public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
         }
 
         internal readonly List<InputBinding> bindingList = new List<InputBinding>();
         public string name { get; }
         public InputActionType type { get; }
         public InputActionMap actionMap { get; internal set; }
-        public IReadOnlyList<InputBinding> bindings => bindingList;
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public event Action<CallbackContext> started, performed, canceled;
@@ -86,7 +81,7 @@ namespace UnityEngine.InputSystem
         void Fire(Action<CallbackContext> callbacks, InputActionPhase newPhase)
         {
             phase = newPhase;
-            try { callbacks?.Invoke(new CallbackContext { action = this, phase = newPhase }); }
+            try { callbacks?.Invoke(new CallbackContext { phase = newPhase }); }
             catch (Exception e) { Debug.LogException(e); }
         }
 
@@ -121,8 +116,6 @@ namespace UnityEngine.InputSystem
             return new CompositeSyntax(this);
         }
 
-        public void AddBinding(string path) => bindingList.Add(new InputBinding { path = path });
-
         public struct CompositeSyntax
         {
             readonly InputAction action;
@@ -148,8 +141,6 @@ namespace UnityEngine.InputSystem
             return action;
         }
 
-        public InputAction FindAction(string actionName, bool throwIfNotFound = false) =>
-            actions.FirstOrDefault(a => a.name == actionName) ?? (throwIfNotFound ? throw new ArgumentException(actionName) : null);
         public void Enable() => actions.ForEach(a => a.Enable());
         public void Disable() => actions.ForEach(a => a.Disable());
         public IEnumerator<InputAction> GetEnumerator() => actions.GetEnumerator();
@@ -166,8 +157,6 @@ namespace UnityEngine.InputSystem
             return map;
         }
 
-        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false) =>
-            maps.FirstOrDefault(m => m.name == nameOrId) ?? (throwIfNotFound ? throw new ArgumentException(nameOrId) : null);
         public void Enable() => maps.ForEach(m => m.Enable());
         public void Disable() => maps.ForEach(m => m.Disable());
         public IEnumerator<InputAction> GetEnumerator() => maps.SelectMany(m => m).GetEnumerator();
@@ -227,17 +216,11 @@ namespace UnityEngine.InputSystem
             readonly InputAction action;
             readonly int bindingIndex;
             Action<RebindingOperation> onComplete;
-            public float waitForAnother { get; private set; }
-            public bool completed { get; private set; }
-            public string selectedControl { get; private set; }
 
             internal RebindingOperation(InputAction action, int bindingIndex) { this.action = action; this.bindingIndex = bindingIndex; }
 
-            public RebindingOperation OnMatchWaitForAnother(float seconds)
-            {
-                waitForAnother = seconds;
-                return this;
-            }
+            /// <summary>The match completes at once: the host presses one control at a time.</summary>
+            public RebindingOperation OnMatchWaitForAnother(float seconds) => this;
 
             public RebindingOperation OnComplete(Action<RebindingOperation> callback)
             {
@@ -254,9 +237,7 @@ namespace UnityEngine.InputSystem
             internal void Match(string controlPath)
             {
                 InputSystem.rebinding = null;
-                selectedControl = controlPath;
                 action.bindingList[bindingIndex].overridePath = controlPath;
-                completed = true;
                 onComplete?.Invoke(this);
             }
 

@@ -16,7 +16,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float deltaTime => 0.02f;
         public static float fixedDeltaTime => 0.02f;
     }
@@ -26,7 +25,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+        public static void LogException(Exception exception) => LogError(exception);
     }
 
     public static class PlayerPrefs
@@ -39,7 +38,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteAll() => values.Clear();
         public static void Save() { }
     }
@@ -119,7 +117,6 @@ namespace UnityEngine
         public string lastTrigger;
         public void SetTrigger(string name) => lastTrigger = name;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float f) ? f : 0;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = "Idle" };
     }
 
