@@ -59,12 +59,32 @@ public static class Host
             case "press": InputSystem.Press(arg); break;
             case "release": InputSystem.Release(arg); break;
             case "look": InputSystem.SetMouseDelta(new Vector2(Number(arg), Number(parts[2]))); break;
+            case "guest": Guest(arg); break;
             case "": return;
             default:
-                Console.WriteLine("Commands: click NAME, type NAME TEXT, slide NAME VALUE, press PATH, release PATH, look X Y, wait SECONDS");
+                Console.WriteLine("Commands: click NAME, type NAME TEXT, slide NAME VALUE, press PATH, release PATH, look X Y, wait SECONDS, guest NAME");
                 return;
         }
         Engine.Frame();
+    }
+
+    /// <summary>Another machine joins the hosted lobby; its user names the player and readies up.</summary>
+    static void Guest(string name)
+    {
+        if (!NetworkServer.active)
+        {
+            Console.WriteLine("No lobby is hosted here");
+            return;
+        }
+        NetworkConnectionToClient conn = NetworkServer.ConnectRemote();
+        NetworkRoomPlayerLobby guest = conn.identity?.GetComponent<NetworkRoomPlayerLobby>();
+        if (guest == null)
+        {
+            Console.WriteLine("The lobby did not take " + name);
+            return;
+        }
+        guest.CmdSetDisplayName(name);
+        guest.CmdReadyUp();
     }
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
