@@ -8,12 +8,11 @@
 // </auto-generated>
 //------------------------------------------------------------------------------
 
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.InputSystem;
 
-public partial class @PlayerControls: IInputActionCollection2, IDisposable
+public partial class @PlayerControls: IInputActionCollection2
 {
     public InputActionAsset asset { get; }
     public @PlayerControls()
@@ -33,11 +32,6 @@ public partial class @PlayerControls: IInputActionCollection2, IDisposable
         m_Player_Fire = m_Player.AddAction("Fire", InputActionType.Button, "<Mouse>/leftButton");
         m_Player_GameMenu = m_Player.AddAction("GameMenu", InputActionType.Button, "<Keyboard>/escape");
         m_Player_PlayerList = m_Player.AddAction("PlayerList", InputActionType.Button, "<Keyboard>/tab");
-    }
-
-    public void Dispose()
-    {
-        asset.Disable();
     }
 
     public IEnumerator<InputAction> GetEnumerator()
@@ -83,7 +77,6 @@ public partial class @PlayerControls: IInputActionCollection2, IDisposable
         public InputActionMap Get() { return m_Wrapper.m_Player; }
         public void Enable() { Get().Enable(); }
         public void Disable() { Get().Disable(); }
-        public static implicit operator InputActionMap(PlayerActions set) { return set.Get(); }
     }
     public PlayerActions @Player => new PlayerActions(this);
 }
