@@ -15,7 +15,7 @@ namespace Mirror
 {
     [AttributeUsage(AttributeTargets.Field)]
     public class SyncVarAttribute : Attribute { public string hook; }
-    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public bool requiresAuthority = true; }
+    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }

@@ -10,7 +10,7 @@ using System.Text.Json;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
     public class InputBinding
@@ -97,7 +97,6 @@ namespace UnityEngine.InputSystem
                 }
                 if (bindingList.Any(b => b.isComposite)) value = value.normalized;
             }
-            if (typeof(TValue) == typeof(float)) return (TValue)(object)(InputSystem.pressed.Any(Bound) ? 1f : 0f);
             return (TValue)(object)value;
         }
 
