@@ -2,6 +2,7 @@
 // command a line from the console (the input device) and runs the frames.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Mirror;
 using TMPro;
@@ -14,16 +15,17 @@ public static class Host
 {
     public static void Main()
     {
-        Boot();
+        Boot(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TooManyCooks", "PlayerPrefs.json"));
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) Do(line);
         if (!Engine.QuitRequested) Application.Quit();
     }
 
-    /// <summary>A fresh engine with the game's scenes, prefabs and resources, on its first scene.</summary>
-    public static void Boot()
+    /// <summary>A fresh engine with the game's scenes, prefabs and resources, on its first scene; saved settings from prefsFile.</summary>
+    public static void Boot(string prefsFile = null)
     {
         Engine.Reset();
+        PlayerPrefs.UseFile(prefsFile);
         NetworkManager.ResetStatics();
         Scenes.Register();
         SceneManager.LoadScene("Splash");

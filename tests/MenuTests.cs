@@ -62,11 +62,12 @@ public class MenuTests
         Assert.True(Engine.QuitRequested);
     }
 
-    // Job 3: the saved name is filled in; continue takes 1 to 15 characters; a typed name is saved.
+    // Job 3: the saved name is filled in; continue takes 1 to 15 characters; a typed name is saved, past a quit.
     [Fact]
     public void NameEntryTakesOneToFifteenCharacters()
     {
-        Host.Boot();
+        string prefs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".json");
+        Host.Boot(prefs);
         PlayerPrefs.SetString("PlayerName", "Ann");
         Play.Do("wait 6");
         Assert.Equal("Ann", Play.Find<TMP_InputField>("NameInput").text);
@@ -84,5 +85,12 @@ public class MenuTests
         Play.Do("click ContinueButton");
         Assert.True(Play.Shown("LandingPage"));
         Assert.False(Play.Shown("NamePage"));
+
+        Play.Do("click QuitButton");
+        Host.Boot(prefs);
+        Play.Do("wait 6");
+        Assert.Equal("Bob", Play.Find<TMP_InputField>("NameInput").text);
+        Assert.True(Play.Find<Button>("ContinueButton").interactable);
+        System.IO.File.Delete(prefs);
     }
 }

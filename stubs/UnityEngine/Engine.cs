@@ -45,8 +45,8 @@ namespace UnityEngine
             live.Clear(); toWake.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); sceneBuilders.Clear();
             suspend = 0; makingPrefab = false; pendingScene = null; activeScene = ""; QuitRequested = false;
             Time.time = 0;
-            Random.InitState(0);
-            PlayerPrefs.DeleteAll();
+            Random.InitState(unchecked((int)DateTime.Now.Ticks));
+            PlayerPrefs.UseFile(null);
             Resources.registered.Clear();
             Physics.touching.Clear();
             InputSystem.InputSystem.Reset();
@@ -360,6 +360,7 @@ namespace UnityEngine
         internal static void Quit()
         {
             foreach (MonoBehaviour mb in LiveObjects().SelectMany(g => g.components.OfType<MonoBehaviour>().ToList()).Where(m => m.awoken)) Send(mb, "OnApplicationQuit");
+            PlayerPrefs.Save();
             QuitRequested = true;
         }
     }

@@ -4,7 +4,9 @@
 // ParticleSystem, AudioSource, AudioClip).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -38,8 +40,31 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
-        public static void Save() { }
+        static string file;
+
+        /// <summary>The host's part: the file the values are kept in (null: none); what it holds is read now.</summary>
+        public static void UseFile(string path)
+        {
+            file = path;
+            values.Clear();
+            if (!File.Exists(path)) return;
+            foreach (var saved in JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, JsonElement>>>(File.ReadAllText(path)))
+            {
+                foreach (var kv in saved.Value)
+                {
+                    values[kv.Key] = saved.Key == "Int32" ? (object)kv.Value.GetInt32() : saved.Key == "Single" ? kv.Value.GetSingle() : kv.Value.GetString();
+                }
+            }
+        }
+
+        /// <summary>Writes the values to the host's file, grouped by their type.</summary>
+        public static void Save()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            File.WriteAllText(file, JsonSerializer.Serialize(values.GroupBy(kv => kv.Value.GetType().Name)
+                .ToDictionary(g => g.Key, g => g.ToDictionary(kv => kv.Key, kv => kv.Value))));
+        }
     }
 
     public static class Resources
