@@ -70,7 +70,8 @@ public static class Host
         Engine.Frame();
     }
 
-    /// <summary>Another machine joins the hosted lobby; its user names the player and readies up.</summary>
+    /// <summary>Another machine joins the hosted lobby; its user names the player and readies up.
+    /// A guest of that name already in the lobby presses Ready instead.</summary>
     static void Guest(string name)
     {
         if (!NetworkServer.active)
@@ -78,14 +79,17 @@ public static class Host
             Console.WriteLine("No lobby is hosted here");
             return;
         }
-        NetworkConnectionToClient conn = NetworkServer.ConnectRemote();
-        NetworkRoomPlayerLobby guest = conn.identity?.GetComponent<NetworkRoomPlayerLobby>();
+        NetworkRoomPlayerLobby guest = ((NetworkManagerMK)NetworkManager.singleton).RoomPlayers.FirstOrDefault(p => !p.isOwned && p.DisplayName == name);
         if (guest == null)
         {
-            Console.WriteLine("The lobby did not take " + name);
-            return;
+            guest = NetworkServer.ConnectRemote().identity?.GetComponent<NetworkRoomPlayerLobby>();
+            if (guest == null)
+            {
+                Console.WriteLine("The lobby did not take " + name);
+                return;
+            }
+            guest.CmdSetDisplayName(name);
         }
-        guest.CmdSetDisplayName(name);
         guest.CmdReadyUp();
     }
 
