@@ -18,7 +18,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime => 0.02f;
         public static float fixedDeltaTime => 0.02f;
     }
 
