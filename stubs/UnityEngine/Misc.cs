@@ -92,7 +92,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Color> colours = new Dictionary<string, Color>();
         public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; colours = new Dictionary<string, Color>(source.colours); }
+        public Material(Material source) { name = source.name; colours = new Dictionary<string, Color>(source.colours); }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string property, Color value) => colours[property] = value;
         public Color GetColor(string property) => colours.TryGetValue(property, out Color c) ? c : default;
