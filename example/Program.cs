@@ -37,10 +37,12 @@ public static class Host
     {
         string[] parts = line.Trim().Split(' ', 3);
         string arg = parts.Length > 1 ? parts[1] : "";
+        string rest = parts.Length > 2 ? parts[2] : "";
         switch (parts[0])
         {
             case "wait":
-                Engine.Run(Number(arg));
+                if (!Number(arg, out float seconds)) goto default;
+                Engine.Run(seconds);
                 return;
             case "click":
                 Button button = Find<Button>(arg);
@@ -51,16 +53,20 @@ public static class Host
             case "type":
                 TMP_InputField field = Find<TMP_InputField>(arg);
                 if (field == null) return;
-                field.text = parts.Length > 2 ? parts[2] : "";
+                field.text = rest;
                 break;
             case "slide":
                 Slider slider = Find<Slider>(arg);
                 if (slider == null) return;
-                slider.value = Number(parts[2]);
+                if (!Number(rest, out float value)) goto default;
+                slider.value = value;
                 break;
             case "press": InputSystem.Press(arg); break;
             case "release": InputSystem.Release(arg); break;
-            case "look": InputSystem.SetMouseDelta(new Vector2(Number(arg), Number(parts[2]))); break;
+            case "look":
+                if (!Number(arg, out float x) || !Number(rest, out float y)) goto default;
+                InputSystem.SetMouseDelta(new Vector2(x, y));
+                break;
             case "guest": Guest(arg); break;
             case "": return;
             default:
@@ -93,7 +99,7 @@ public static class Host
         guest.CmdReadyUp();
     }
 
-    static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+    static bool Number(string text, out float number) => float.TryParse(text, CultureInfo.InvariantCulture, out number);
 
     static T Find<T>(string name) where T : Component
     {

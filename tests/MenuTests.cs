@@ -14,7 +14,7 @@ public class MenuTests
         Host.Boot();
         Image card = Play.Find<Image>("DevCard");
         Assert.Equal(0f, card.color.a);
-        Play.Do("wait 0.5");
+        Play.Do("wait 0.5", "wait");
         Assert.InRange(card.color.a, 0.4f, 0.6f);
         Play.Do("wait 2");
         Assert.True(card.color.a >= 1f);

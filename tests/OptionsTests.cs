@@ -20,7 +20,7 @@ public class OptionsTests
         Play.Do("press <Keyboard>/f", "release <Keyboard>/f", "click Rebind0", "press <Keyboard>/i", "release <Keyboard>/i");
         Assert.Equal("F", Play.Text("InteractKey"));
         Assert.Equal("I", Play.Text("MoveUpKey"));
-        Play.Do("slide SensitivitySlider 4.567");
+        Play.Do("slide SensitivitySlider 4.567", "slide SensitivitySlider");
         Assert.Equal("Sensitivity: 4.57", Play.Text("SensitivityText"));
         Play.Do("click SaveButton");
         Assert.Equal(4.57f, PlayerPrefs.GetFloat("Sensitivity"));

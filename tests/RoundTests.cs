@@ -118,6 +118,7 @@ public class ControlTests
         Assert.Equal(new Vector3(0, 1.6f, 1), Play.Items(Item.ItemID.RAW_BEEF).Single().transform.position);
 
         Play.Face(90);
+        Play.Do("look 4500");
         Assert.Equal(90f, me.transform.eulerAngles.y, 2);
         Play.Do("press <Keyboard>/w", "wait 0.5", "release <Keyboard>/w", "press <Keyboard>/a", "wait 0.5", "release <Keyboard>/a");
         Assert.Equal(2.6f, me.transform.position.x, 1);
