@@ -169,7 +169,7 @@ public class NetworkGamePlayer : NetworkBehaviour
 
     public void OnDestroy()
     {
-        playerControls.Player.Disable();
+        playerControls?.Player.Disable();
         Room.GamePlayers.Remove(this);
     }
 
