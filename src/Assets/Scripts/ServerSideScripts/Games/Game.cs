@@ -101,6 +101,8 @@ public abstract class Game : NetworkBehaviour
         }
         else if(isEnding)
         {
+            //the scene change is asked for once, the game stops updating while the menu loads
+            enabled = false;
             Room.ServerChangeScene(mainMenu);
         }
     }
