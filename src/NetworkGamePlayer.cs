@@ -612,6 +612,8 @@ public class NetworkGamePlayer : NetworkBehaviour
         //on what item they have
         itemDisplay.Name = newItem.Name;
         itemFirstPersonDisplay.Name = newItem.Name;
+        //The top text is a TargetRpc, so only the server sends it to the player holding the item
+        if (!NetworkServer.active) return;
         switch (newItem.Name)
         {
             case "raw-beef":
