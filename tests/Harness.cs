@@ -82,5 +82,16 @@ static class Play
 
     public static GroundItem[] Items(Item.ItemID id) => Object.FindObjectsOfType<GroundItem>().Where(g => g.item?.ID == id).ToArray();
 
+    /// <summary>What the console prints while the action runs.</summary>
+    public static string Printed(System.Action action)
+    {
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { action(); }
+        finally { System.Console.SetOut(console); }
+        return log.ToString();
+    }
+
     public static bool Shown(string name) => Object.FindObjectsOfType<Transform>().Any(t => t.name == name);
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -46,12 +45,7 @@ public class LobbyServiceTests : IDisposable
         Assert.Equal("127.0.0.1", (string)Find(code)[0]["ip"]);
 
         service.Dispose();
-        var log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try { Play.HostLobby("Ann"); Play.Do("wait 0.1"); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("Error during POST request", log.ToString());
+        Assert.Contains("Error during POST request", Play.Printed(() => { Play.HostLobby("Ann"); Play.Do("wait 0.1"); }));
         Assert.Equal("Lobby Code: NULLNULL", Play.Text("LobbyCodeText"));
     }
 

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -94,12 +93,7 @@ public class RoundTests
         Play.Do("wait 1");
         Assert.Equal("Winner <br>Ann<br> Return to menu in: 9", Play.Text("TopText"));
 
-        var log = new StringWriter();
-        TextWriter console = System.Console.Out;
-        System.Console.SetOut(log);
-        try { Play.Do("wait 9.1"); }
-        finally { System.Console.SetOut(console); }
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", Play.Printed(() => Play.Do("wait 9.1")));
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.Equal(new[] { "Ann", "Bob" }, Play.Room.RoomPlayers.Select(p => p.DisplayName));
         Assert.True(Play.Room.RoomPlayers[0].isLeader);
