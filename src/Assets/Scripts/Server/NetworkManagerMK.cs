@@ -39,42 +39,40 @@ public class NetworkManagerMK : NetworkManager
     }
     System.Collections.IEnumerator getLobbyCode()
     {
-        string url = (lobbyListUrl);
-
-        string payload3 = "{\"port\": 4999, \"name\": \"A TMC Game\", \"is_private\": 1}";
+        string payload = "{\"port\": 4999, \"name\": \"A TMC Game\", \"is_private\": 1}";
 
 
 
-        byte[] bodyRaw3 = System.Text.Encoding.UTF8.GetBytes(payload3);
+        byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(payload);
         // Create a UnityWebRequest instance
-        using (UnityEngine.Networking.UnityWebRequest webRequest3createServer = new UnityEngine.Networking.UnityWebRequest(url, "POST"))
+        using (UnityEngine.Networking.UnityWebRequest webRequest = new UnityEngine.Networking.UnityWebRequest(lobbyListUrl, "POST"))
         {
 
-            webRequest3createServer.uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(bodyRaw3);
-            webRequest3createServer.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
-            webRequest3createServer.SetRequestHeader("Content-Type", "application/json");
+            webRequest.uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
+            webRequest.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
+            webRequest.SetRequestHeader("Content-Type", "application/json");
 
             // Send the request
-            yield return webRequest3createServer.SendWebRequest();
+            yield return webRequest.SendWebRequest();
 
             // Check for errors
-            if (webRequest3createServer.result == UnityEngine.Networking.UnityWebRequest.Result.ConnectionError ||
-                webRequest3createServer.result == UnityEngine.Networking.UnityWebRequest.Result.ProtocolError)
+            if (webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ConnectionError ||
+                webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ProtocolError)
             {
-                Debug.LogError("<color=red>Error during POST request: " + webRequest3createServer.error + "</color>");
+                Debug.LogError("<color=red>Error during POST request: " + webRequest.error + "</color>");
             }
             else
             {
                 // Log the success response
-                Debug.Log($"<color=green>POST Request Successful!</color> Status Code: {webRequest3createServer.responseCode}");
+                Debug.Log($"<color=green>POST Request Successful!</color> Status Code: {webRequest.responseCode}");
 
                 // Process the response (assuming it's JSON)
-                string jsonResponse = webRequest3createServer.downloadHandler.text;
+                string jsonResponse = webRequest.downloadHandler.text;
                 Debug.Log("Received Data:\n" + jsonResponse);
-                Newtonsoft.Json.Linq.JObject json_response = Newtonsoft.Json.Linq.JObject.Parse(jsonResponse);
+                Newtonsoft.Json.Linq.JObject responseObject = Newtonsoft.Json.Linq.JObject.Parse(jsonResponse);
 
                 // Access JSON fields
-                LobbyCode = (string)json_response["lobbycode"];
+                LobbyCode = (string)responseObject["lobbycode"];
 
                 if (RoomPlayers.Count > 0) {
                     RoomPlayers[0].UpdateDisplay();
@@ -330,26 +328,26 @@ public class NetworkManagerMK : NetworkManager
     {
         // unity delete request: https://docs.unity3d.com/ScriptReference/Networking.UnityWebRequest.html now part of this new unity request.
         // DELETE REQUEST: 
-        string url42 = lobbyListUrl + "/4999";
+        string url = lobbyListUrl + "/4999";
 
-        using (UnityEngine.Networking.UnityWebRequest webRequest42 = new UnityEngine.Networking.UnityWebRequest(url42, "DELETE"))
+        using (UnityEngine.Networking.UnityWebRequest webRequest = new UnityEngine.Networking.UnityWebRequest(url, "DELETE"))
         {
 
-            webRequest42.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
+            webRequest.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
 
             // Send the request
-            yield return webRequest42.SendWebRequest();
+            yield return webRequest.SendWebRequest();
 
             // Check for errors
-            if (webRequest42.result == UnityEngine.Networking.UnityWebRequest.Result.ConnectionError ||
-                webRequest42.result == UnityEngine.Networking.UnityWebRequest.Result.ProtocolError)
+            if (webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ConnectionError ||
+                webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ProtocolError)
             {
-                Debug.LogError("<color=red>Error during DELETE request: " + webRequest42.error + "</color>");
+                Debug.LogError("<color=red>Error during DELETE request: " + webRequest.error + "</color>");
             }
             else
             {
                 // Log the success response
-                Debug.Log($"<color=green>DELETE Request Successful!</color> Status Code: {webRequest42.responseCode}");
+                Debug.Log($"<color=green>DELETE Request Successful!</color> Status Code: {webRequest.responseCode}");
             }
         }
     }
