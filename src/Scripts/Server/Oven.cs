@@ -59,8 +59,8 @@ public class Oven : InteractableItem
 
             ScoreToAdd = ScoreToAdd + Time.fixedDeltaTime;
             if (ScoreToAdd>=1) {
-                NetworkGamePlayer plr = Room.FindPlayer(playerOwnerNumber);
-                plr.NetworkScore = plr.Score + (int)ScoreToAdd*100;
+                NetworkGamePlayer owner = Room.FindPlayer(playerOwnerNumber);
+                owner.NetworkScore = owner.Score + (int)ScoreToAdd*100;
                 ScoreToAdd = 0;
             }
 
@@ -72,8 +72,8 @@ public class Oven : InteractableItem
                     }
                 }
                 Networkitem = item.UpgradeToNextItem();
-                NetworkGamePlayer plrr = Room.FindPlayer(playerOwnerNumber);
-                plrr.NetworkScore = plrr.Score + 300;
+                NetworkGamePlayer owner = Room.FindPlayer(playerOwnerNumber);
+                owner.NetworkScore = owner.Score + 300;
             }
         }
     }
@@ -102,13 +102,13 @@ public class Oven : InteractableItem
         }
         
         Debug.Log("Spawning Ground Item From Oven");
-        GroundItem gruond = Instantiate(groundItemPrefab);
-        gruond.Networkitem = this.item;
-        gruond.transform.position = transform.position + transform.forward*1;
+        GroundItem groundItem = Instantiate(groundItemPrefab);
+        groundItem.Networkitem = this.item;
+        groundItem.transform.position = transform.position + transform.forward*1;
         Networkitem = new Item(Item.ItemID.EMPTY);
-        NetworkServer.Spawn(gruond.gameObject);
+        NetworkServer.Spawn(groundItem.gameObject);
 
-        Rigidbody rb = gruond.gameObject.GetComponent<Rigidbody>();
+        Rigidbody rb = groundItem.gameObject.GetComponent<Rigidbody>();
         rb.AddForce(new Vector3(Random.Range(-15,15), Random.Range(-15,15), Random.Range(-15,15)).normalized + transform.forward*5, ForceMode.Impulse); 
         rb.AddTorque(new Vector3(1,1,1), ForceMode.Impulse);
     }
