@@ -64,9 +64,9 @@ public class Classic_Taco : Game
             return;
         }
 
-        Taco tacoLevel = (Taco)tacoObject;
+        Taco updatedTaco = (Taco)tacoObject;
         //1 = spawn knife and lettuce
-        if(tacoLevel.Level == 1)
+        if(updatedTaco.Level == Taco.BeefLevel)
         {
             GroundItem initKnife = Instantiate(groundItemPrefab);
             initKnife.item = new Item(Item.ItemID.KITCHEN_KNIFE);
@@ -80,7 +80,7 @@ public class Classic_Taco : Game
             go.GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-15,15),Random.Range(-10,-5),Random.Range(-15,15)),ForceMode.Impulse);
         }
         //2 = spawn cheese
-        if(tacoLevel.Level == 2)
+        if(updatedTaco.Level == Taco.LettuceLevel)
         {
             GroundItem initCheese = Instantiate(groundItemPrefab);
             initCheese.item = new Item(Item.ItemID.BLOCK_CHEESE);
@@ -97,27 +97,27 @@ public class Classic_Taco : Game
         if(taco.Level == 0)
         {
             int optionalItem = Random.Range(0,2);
-            GroundItem initKnife = Instantiate(groundItemPrefab);
+            GroundItem extraItem = Instantiate(groundItemPrefab);
 
             if(optionalItem == 0)
             {
-                initKnife.item = new Item(Item.ItemID.GREASE_BOTTLE); 
+                extraItem.item = new Item(Item.ItemID.GREASE_BOTTLE); 
             }
             else if(optionalItem == 1)
             {
-                initKnife.item = new Item(Item.ItemID.INSTANT_RISE_DOUGH);
+                extraItem.item = new Item(Item.ItemID.INSTANT_RISE_DOUGH);
             }
-            initKnife.transform.position = spawnKnifeLocations[locationIndex].position;
-            NetworkServer.Spawn(initKnife.gameObject);
+            extraItem.transform.position = spawnKnifeLocations[locationIndex].position;
+            NetworkServer.Spawn(extraItem.gameObject);
         }
         else
         {
-            GroundItem initKnife = Instantiate(groundItemPrefab);
+            GroundItem extraItem = Instantiate(groundItemPrefab);
 
-            initKnife.item = new Item(Item.ItemID.INSTANT_RISE_DOUGH);
+            extraItem.item = new Item(Item.ItemID.INSTANT_RISE_DOUGH);
             
-            initKnife.transform.position = spawnKnifeLocations[locationIndex].position;
-            NetworkServer.Spawn(initKnife.gameObject);
+            extraItem.transform.position = spawnKnifeLocations[locationIndex].position;
+            NetworkServer.Spawn(extraItem.gameObject);
         }
     }
 }
