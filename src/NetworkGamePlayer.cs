@@ -479,7 +479,7 @@ public class NetworkGamePlayer : NetworkBehaviour
             }
             else
             {
-                if (objHit.GetComponent<Taco>().Level >= 3)
+                if (objHit.GetComponent<Taco>().Level >= Taco.Taco_Ready)
                 {
                     if (promptText.text != "Press " + playerControls.Player.Interact.GetBindingDisplayString() + " to pick up Taco")
                         promptText.text = "Press " + playerControls.Player.Interact.GetBindingDisplayString() + " to pick up Taco";

@@ -48,7 +48,7 @@ public class Lettuce : InteractableItem
             return;
         }
         Cuts = Cuts + 1;
-        lettuceAnimator.SetFloat("Damage", Cuts / 20f);
+        lettuceAnimator.SetFloat("Damage", (float)Cuts / finalCuts);
         interactingPlayer.NetworkScore += 100;
         playCutSound();
         playCutAnimation(interactingPlayer);
