@@ -61,7 +61,7 @@ public class JoinLobbyMenu : MonoBehaviour
         joinButton.interactable = false;
         backButton.interactable = false;
         joinIP = "NULL";
-        yield return getLobbyCode(ipAddressField.text);
+        yield return getLobbyIP(ipAddressField.text);
 
     
 
@@ -77,7 +77,7 @@ public class JoinLobbyMenu : MonoBehaviour
         Room.StartClient();
     }
 
-    IEnumerator getLobbyCode(string code)
+    IEnumerator getLobbyIP(string code)
     {
         string url = lobbyFindUrl + code;
         using (UnityWebRequest webRequest = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET))
@@ -94,11 +94,11 @@ public class JoinLobbyMenu : MonoBehaviour
             {
                 Debug.Log(string.Format("<color=green>GET Request Successful!</color> Status Code: {0}", webRequest.responseCode));
 
-                JArray eventList = JArray.Parse(webRequest.downloadHandler.text);
-                if (eventList.Count <= 0) { yield break; }
+                JArray lobbies = JArray.Parse(webRequest.downloadHandler.text);
+                if (lobbies.Count <= 0) { yield break; }
                 else
                 {
-                    joinIP = (string)eventList[0]["ip"];
+                    joinIP = (string)lobbies[0]["ip"];
                 }
             }
         }
