@@ -35,13 +35,11 @@ public class MainMenu : MonoBehaviour
         int muted = PlayerPrefs.GetInt("Menu Muted");
         if(muted > 0)
         {
-            Sprite muteButtonResource = Resources.Load<Sprite>("UI/Icons/mute");
-            muteButtonImage.sprite = muteButtonResource;
+            muteButtonImage.sprite = Resources.Load<Sprite>("UI/Icons/mute");
         }
         else if(muted == 0)
         {
-            Sprite muteButtonResource = Resources.Load<Sprite>("UI/Icons/unmute");
-            muteButtonImage.sprite = muteButtonResource;
+            muteButtonImage.sprite = Resources.Load<Sprite>("UI/Icons/unmute");
         }
     }
 
@@ -88,13 +86,11 @@ public class MainMenu : MonoBehaviour
     {
         if(muteButtonImage.sprite.name == "mute")
         {
-            Sprite muteButtonResource = Resources.Load<Sprite>("UI/Icons/unmute");
-            muteButtonImage.sprite = muteButtonResource;
+            muteButtonImage.sprite = Resources.Load<Sprite>("UI/Icons/unmute");
         }
         else
         {
-            Sprite muteButtonResource = Resources.Load<Sprite>("UI/Icons/mute");
-            muteButtonImage.sprite = muteButtonResource;
+            muteButtonImage.sprite = Resources.Load<Sprite>("UI/Icons/mute");
         }
     }
 }

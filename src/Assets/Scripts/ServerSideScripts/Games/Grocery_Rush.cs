@@ -22,8 +22,7 @@ public class Grocery_Rush : Game
         foreach(NetworkGamePlayer player in Room.GamePlayers)
         {
             GameObject cart = Instantiate(ShoppingCartPrefab);
-            Vector3 playerLoc = player.transform.position + new Vector3(-4,0,0);
-            cart.transform.position = playerLoc;
+            cart.transform.position = player.transform.position + new Vector3(-4,0,0);
             cart.GetComponent<ShoppingCart>().SetPlayerNumber(player.PlayerNumber);
             NetworkServer.Spawn(cart);
         }
