@@ -66,15 +66,15 @@ public class ShoppingCart : NetworkBehaviour
             GroundItem item = other.gameObject.GetComponentInParent<GroundItem>();
             ItemsInCart.Add(item);
         }
-        string temps = "Items in player " + playerNumber.ToString() + " cart:\n";
+        string cartContents = "Items in player " + playerNumber.ToString() + " cart:\n";
         foreach (GroundItem gitem in ItemsInCart)
         {
             if (gitem != null)
             {
-                temps = temps + gitem.item.ID.ToString() + "\n";
+                cartContents = cartContents + gitem.item.ID.ToString() + "\n";
             }
             else {
-                temps += "null\n";
+                cartContents += "null\n";
             }
         }
     }
