@@ -6,7 +6,7 @@ using Xunit;
 
 public class GroceryTests
 {
-    // Job 11: Grocery Rush gives each player a cart in its colour that counts the items in it; the carrot box gives carrots.
+    // Grocery Rush gives each player a cart in its colour that counts the items in it; the carrot box gives carrots.
     [Fact]
     public void GroceryRushCartsCountItemsAndTheCarrotBoxGivesCarrots()
     {

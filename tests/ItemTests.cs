@@ -3,7 +3,7 @@ using Xunit;
 
 public class ItemTests
 {
-    // Job 12: names, the cooking flag, the upgrade chain, and an item through the network writer and reader.
+    // Names, the cooking flag, the upgrade chain, and an item through the network writer and reader.
     [Fact]
     public void ItemsUpgradeAndCrossTheNetwork()
     {

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs against the lobby service stand-in, started by each test on a free local port.</summary>
+/// <summary>Hosting, joining and quitting against the lobby service stand-in, started by each test on a free local port.</summary>
 public class LobbyServiceTests : IDisposable
 {
     readonly LobbyServer service;
@@ -33,7 +33,7 @@ public class LobbyServiceTests : IDisposable
 
     JArray Find(string code) => JArray.Parse(new HttpClient().GetStringAsync(url + "/tmc/lobbyfind/" + code).Result);
 
-    // Job 5: hosting registers the lobby and the panel shows the service's code; without the service the code stays NULLNULL.
+    // Hosting registers the lobby and the panel shows the service's code; without the service the code stays NULLNULL.
     [Fact]
     public void HostingRegistersTheLobbyCode()
     {
@@ -49,7 +49,7 @@ public class LobbyServiceTests : IDisposable
         Assert.Equal("Lobby Code: NULLNULL", Play.Text("LobbyCodeText"));
     }
 
-    // Job 6: a code is looked up and saved; an unknown code is used as the address.
+    // A code is looked up and saved; an unknown code is used as the address.
     [Fact]
     public async System.Threading.Tasks.Task JoiningByCodeFindsTheLobby()
     {
@@ -77,7 +77,7 @@ public class LobbyServiceTests : IDisposable
         Assert.False(Play.Shown("JoinPage"));
     }
 
-    // Job 13: quitting a hosted game removes its lobby from the service.
+    // Quitting a hosted game removes its lobby from the service.
     [Fact]
     public void QuittingRemovesTheLobby()
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 public class LobbyTests
 {
-    // Job 5: hosting makes the host's room player the leader, shown in the lobby panel by name.
+    // Hosting makes the host's room player the leader, shown in the lobby panel by name.
     [Fact]
     public void HostingMakesTheHostTheLeader()
     {
@@ -22,7 +22,7 @@ public class LobbyTests
         Assert.False(Play.Find<Button>("StartGameButton").interactable);
     }
 
-    // Job 6: joining a server in this process by address; an address nobody serves gives the buttons back.
+    // Joining a server in this process by address; an address nobody serves gives the buttons back.
     [Fact]
     public void JoiningByAddressConnectsOrGivesTheButtonsBack()
     {
@@ -43,7 +43,7 @@ public class LobbyTests
         Assert.Equal("Cid", Play.Text("PlayerName0"));
     }
 
-    // Job 7: a second player joins; the game starts only when at least two players are all ready.
+    // A second player joins; the game starts only when at least two players are all ready.
     [Fact]
     public void LobbyStartsOnlyWhenEveryoneIsReady()
     {

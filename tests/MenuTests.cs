@@ -7,7 +7,7 @@ using Xunit;
 
 public class MenuTests
 {
-    // Job 1: the DevCard fades in, stays, fades out, then the main menu loads.
+    // The DevCard fades in, stays, fades out, then the main menu loads.
     [Fact]
     public void SplashFadesThenLoadsTheMainMenu()
     {
@@ -26,7 +26,7 @@ public class MenuTests
         Assert.True(Play.Shown("NamePage"));
     }
 
-    // Job 2: version text, mute icon and music from the saved setting, mute toggle, options and back, quit.
+    // Version text, mute icon and music from the saved setting, mute toggle, options and back, quit.
     [Fact]
     public void MainMenuPlaysMusicMutesAndQuits()
     {
@@ -62,7 +62,7 @@ public class MenuTests
         Assert.True(Engine.QuitRequested);
     }
 
-    // Job 3: the saved name is filled in; continue takes 1 to 15 characters; a typed name is saved, past a quit.
+    // The saved name is filled in; continue takes 1 to 15 characters; a typed name is saved, past a quit.
     [Fact]
     public void NameEntryTakesOneToFifteenCharacters()
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 public class OptionsTests
 {
-    // Job 4: bindings shown, rebound interactively, saved with the sensitivity, reset and cancelled.
+    // Bindings shown, rebound interactively, saved with the sensitivity, reset and cancelled.
     [Fact]
     public void OptionsRebindSaveResetAndCancel()
     {

@@ -7,7 +7,7 @@ public class RoundTests
 {
     const string E = "<Keyboard>/e", Mouse = "<Mouse>/leftButton";
 
-    // Job 8: a Classic round from the countdown through beef, lettuce and cheese to the winner and back to the lobby.
+    // A Classic round from the countdown through beef, lettuce and cheese to the winner and back to the lobby.
     [Fact]
     public void ClassicTacoRoundPlaysToTheWinner()
     {
@@ -105,7 +105,7 @@ public class ControlTests
 {
     const string E = "<Keyboard>/e", Mouse = "<Mouse>/leftButton";
 
-    // Job 9: moving, turning, prompts, dropping, punching another player, pause, player list, falling out.
+    // Moving, turning, prompts, dropping, punching another player, pause, player list, falling out.
     [Fact]
     public void PlayerControlsMoveLookDropPunchPauseAndList()
     {
@@ -156,7 +156,7 @@ public class ControlTests
         Assert.Equal(Vector3.zero, me.transform.position);
     }
 
-    // Job 10: a grease fire empties the oven for 10 s; instant-rise dough rises on touch and launches the players near it.
+    // A grease fire empties the oven for 10 s; instant-rise dough rises on touch and launches the players near it.
     [Fact]
     public void GreaseFireAndInstantRiseDough()
     {
