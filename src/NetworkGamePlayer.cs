@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using static InteractableItem;
 
 public class NetworkGamePlayer : NetworkBehaviour
 {
